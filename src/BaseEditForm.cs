@@ -3,10 +3,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using InfoWorld.WSEventing.Common;
+using MinoTia.WSEventing.Common;
 using System.ServiceModel;
-
-using DALTELIX.Database;
 
 namespace DALTELIX.WSEventing
 {
@@ -153,7 +151,6 @@ namespace DALTELIX.WSEventing
             // 
             // buttonSave
             // 
-            this.buttonSave.DialogResult = DialogResult.OK;
             this.buttonSave.Location = new Point(253, 205);
             this.buttonSave.Name = "buttonSave";
             this.buttonSave.Size = new Size(75, 23);
@@ -161,6 +158,8 @@ namespace DALTELIX.WSEventing
             this.buttonSave.Text = "&Save";
             this.buttonSave.UseVisualStyleBackColor = true;
             this.buttonSave.Click += new EventHandler(this.buttonSave_Click);
+            // OK is set after the Save handler, so closing sees the cancelClose it left.
+            this.buttonSave.Click += delegate { this.DialogResult = DialogResult.OK; };
             // 
             // buttonCancel
             // 
