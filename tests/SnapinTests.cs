@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Common;
 using Ironring.Management.MMC;
@@ -58,8 +59,15 @@ namespace Tests
             string id = Fixture.Seed("RLUS", "http://localhost:4567/rlus");
             string config = File.ReadAllText(Path.Combine(Fixture.DllPath, Fixture.Dll + ".config"));
             host.Execute("select " + root);
-            using (new Answers(form => Fixture.Click(form, "buttonCancel")))
+            string shown = null;
+            using (new Answers(form =>
+            {
+                shown = string.Join(" ", new[] { "textBoxServer", "textBoxPort", "textBoxStsServer", "textBoxStsPort", "comboBoxService" }
+                    .Select(name => Fixture.Field(form, name).Text));
+                Fixture.Click(form, "buttonCancel");
+            }))
                 host.Execute("menu Connection Configuration");
+            Assert.Equal("localhost " + Fixture.Port + " localhost 8732 ADT", shown);
             Assert.Equal(config, File.ReadAllText(Path.Combine(Fixture.DllPath, Fixture.Dll + ".config")));
 
             using (new Answers(form =>
