@@ -11,9 +11,9 @@ using System.Windows.Forms;
 
 namespace Ironring.Management.MMC
 {
-    public enum MMC_RESULT_VIEW_STYLE { MMC_SHOWSELALWAYS = 0x40 }
+    public enum MMC_RESULT_VIEW_STYLE { MMC_SHOWSELALWAYS }
     public enum MMC_CONSOLE_VERB { MMC_VERB_DELETE, MMC_VERB_PROPERTIES, MMC_VERB_REFRESH }
-    public enum MMC_BUTTON_STATE { ENABLED = 1 }
+    public enum MMC_BUTTON_STATE { ENABLED }
     public enum MMC_VIEW_TYPE { VIEW_TYPE_REPORT }
 
     public interface IConsoleVerb

@@ -73,7 +73,7 @@ namespace MmcHost
                     columns.Clear();
                     Selected.OnShowHeader(this);
                     output.WriteLine(string.Join(" | ", columns));
-                    foreach (int lParam in report.Items)
+                    foreach (int lParam in report == null ? new List<int>() : report.Items)
                     {
                         DataRow row = report.Table.Rows[report.GetTableRowID(lParam)];
                         output.WriteLine(string.Join(" | ", columns.Select(c => row[c].ToString())));
