@@ -67,9 +67,10 @@ namespace DALTELIX.WSEventing
 
         private void FillReportTable()
         {
-            // Rows are added only when the subscription cache is not yet loaded, so once it has
-            // been filled, expanding the node again or refreshing does not add rows a second time.
-            if(UtilSubscription.IsCacheLoaded) return;
+            // Rows are added only when the subscription cache is not yet loaded or this table is
+            // still empty, so expanding the node again does not add rows a second time, while a
+            // table that CreateReportTable has just replaced is filled anew.
+            if(UtilSubscription.IsCacheLoaded && Table.Rows.Count > 0) return;
             UtilSubscription.LoadSubscriptions();
             // A null list leaves the freshly created table empty rather than failing in the loop.
             if (UtilSubscription.Subscriptions == null) return;

@@ -196,8 +196,9 @@ namespace DALTELIX.WSEventing
                 try
                 {
                     // The list is cleared before the call, so a failed call leaves an empty cache
-                    // with its previous loaded flag unchanged.
+                    // marked unloaded.
                     Subscriptions.Clear();
+                    isCacheLoaded = false;
                     Subscriptions.AddRange(saClient.ListSubscriptions());
                     // Set only after the service list has been fully copied in.
                     isCacheLoaded = true;

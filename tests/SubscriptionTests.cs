@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SelectingTheNodeListsTheSubscriptionsOfTheService()
+        public void SelectingTheNodeOrRefreshingListsTheSubscriptionsOfTheService()
         {
             string plain = Fixture.Seed("ADT", "http://localhost:4567/plain");
             string filtered = Fixture.Seed("ADT", "http://localhost:4567/filtered", "/nsmgr:event");
@@ -43,6 +43,10 @@ namespace Tests
             Assert.Equal("/nsmgr:event", row["FILTER"]);
             Assert.Equal("urn:events", row["NAMESPACE_FILTER"]);
             Assert.Equal("push", row["DELIVERY_MODE"]);
+
+            string later = Fixture.Seed("ADT", "http://localhost:4567/later");
+            ((SubscriptionReportNode)host.Selected).RefreshReportTable();
+            Assert.Equal(new[] { plain, filtered, later }, Table.Rows.Cast<DataRow>().Select(r => (string)r["IDENTIFIER"]));
         }
 
         [Fact]
