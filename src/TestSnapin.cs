@@ -105,7 +105,7 @@ namespace DALTELIX.WSEventing
                 Util.SetConfigSTS(UtilSubscription.STSServer, UtilSubscription.STSPort, UtilSubscription.DllPath, "MMC.WSEventing.dll");
                 Util.SetConfigSetting("AdministeredService", UtilSubscription.ServiceName, UtilSubscription.DllPath, "MMC.WSEventing.dll");
                 // The proxy is rebuilt so that later calls go to the newly configured endpoint.
-                UtilSubscription.RefreshPoxy();
+                UtilSubscription.RefreshProxy();
                 // When Restart is set, the application exits here and the refresh below never
                 // runs.
                 if(bo.Restart) Application.Exit();

@@ -159,7 +159,7 @@ namespace DALTELIX.WSEventing
         /// Call this after changing server, port or name; the setters alone leave the existing
         /// proxy pointed at the old endpoint.
         /// </summary>
-        public static void RefreshPoxy()
+        public static void RefreshProxy()
         {
             // Close the connection to target service at current endpoint
             try

@@ -52,7 +52,7 @@ namespace Tests
             foreach (SubscriptionStore store in Stores.Values) store.Subscriptions.Clear();
             UtilSubscription.ServiceEndpointServer = "localhost";
             UtilSubscription.ServiceName = "ADT";
-            UtilSubscription.RefreshPoxy();
+            UtilSubscription.RefreshProxy();
             return new Host(typeof(TestSnapin).Assembly, output);
         }
 
