@@ -102,8 +102,8 @@ namespace DALTELIX.WSEventing
                 UtilSubscription.ServiceName = bo.ServiceName;
                 // The new settings are written to the DLL's config file so they still apply the
                 // next time the snap-in loads.
-                Util.SetConfigSTS(UtilSubscription.STSServer, UtilSubscription.STSPort, UtilSubscription.DllPath, "MMC.WSEventing.dll");
-                Util.SetConfigSetting("AdministeredService", UtilSubscription.ServiceName, UtilSubscription.DllPath, "MMC.WSEventing.dll");
+                Util.SetConfigSTS(UtilSubscription.STSServer, UtilSubscription.STSPort, UtilSubscription.DllPath, UtilSubscription.DllFile);
+                Util.SetConfigSetting("AdministeredService", UtilSubscription.ServiceName, UtilSubscription.DllPath, UtilSubscription.DllFile);
                 // The proxy is rebuilt so that later calls go to the newly configured endpoint.
                 UtilSubscription.RefreshProxy();
                 // When Restart is set, the application exits here and the refresh below never
