@@ -86,13 +86,11 @@ namespace DALTELIX.WSEventing
 
             #region Filter Xpath
             // DBNull columns leave the text boxes as they are, so on an insert they stay blank.
-            bool check = EditRow["FILTER"] == DBNull.Value;
-            if (!check)
+            if (EditRow["FILTER"] != DBNull.Value)
                 textBoxFilter.Text = (String)EditRow["FILTER"];
             #endregion
             #region Filter Namespace
-            check = EditRow["NAMESPACE_FILTER"] == DBNull.Value;
-            if (!check)
+            if (EditRow["NAMESPACE_FILTER"] != DBNull.Value)
                 textBoxNsmgr.Text = (String)EditRow["NAMESPACE_FILTER"];
             #endregion
         }

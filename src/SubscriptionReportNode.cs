@@ -175,13 +175,11 @@ namespace DALTELIX.WSEventing
                 {
                     foreach (DataColumn col in m_table.Columns)
                     {
-                        string Caption = col.Caption;
-                        int index = col.Ordinal;
                         int width = -1;
-                        // Rows are only shown with a width of -4 when their caption is "HIDDEN";
-                        // every other column gets width -1.
+                        // Columns are only inserted with a width of -4 when their caption is
+                        // "HIDDEN"; every other column gets width -1.
                         if (col.Caption=="HIDDEN") width=-4;
-                        header.InsertColumn(index, Caption, 0, width);
+                        header.InsertColumn(col.Ordinal, col.Caption, 0, width);
                     }
                 }
             }

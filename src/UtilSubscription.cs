@@ -62,8 +62,7 @@ namespace DALTELIX.WSEventing
 
                 // Binding and behaviour come from the named configuration; only the address is
                 // replaced.
-                SubscriptionAdministrationClient saClient = new SubscriptionAdministrationClient("RuntimeSubscriptionAdministration", address);
-                return saClient;
+                return new SubscriptionAdministrationClient("RuntimeSubscriptionAdministration", address);
             }
         }
 
